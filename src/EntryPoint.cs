@@ -100,12 +100,12 @@ WHERE 1=1
             if (ReceiverID != -1)
             {
                 szSql += "AND receiver_id = :receiver_id ";
-                m_idcidba.addParameter("receiver_id", DbType.Int16, ReceiverID);
+                m_idcidba.addParameter("receiver_id", DbType.Int32, ReceiverID);
             }
             if (CreatorID != -1)
             {
                 szSql += "AND creator_id = :creator_id ";
-                m_idcidba.addParameter("creator_id", DbType.Int16, CreatorID);
+                m_idcidba.addParameter("creator_id", DbType.Int32, CreatorID);
             }
             if (IsHandled == 0 || IsHandled == 1)
             {
@@ -133,10 +133,10 @@ INSERT
 INTO c_message (receiver_id,subject,content,is_handled,is_read,creator_id)
 VALUES (:receiver_id,:subject,:content,0,0,:creator_id)
 ");
-            m_idcidba.addParameter("receiver_id", DbType.Int16, ReceiverID);
+            m_idcidba.addParameter("receiver_id", DbType.Int32, ReceiverID);
             m_idcidba.addParameter("subject", DbType.String, sSubject);
             m_idcidba.addParameter("content", DbType.String, sContent);
-            m_idcidba.addParameter("creator_id", DbType.Int16, CreatorID == -1 ? (int)(long)se["UserRecID"] : CreatorID);
+            m_idcidba.addParameter("creator_id", DbType.Int32, CreatorID == -1 ? (int)(long)se["UserRecID"] : CreatorID);
 
             int iResult = m_idcidba.executeUpdate(szSql);
             return iResult;

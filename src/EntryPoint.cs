@@ -138,8 +138,7 @@ VALUES (:receiver_id,:subject,:content,0,0,:creator_id)
             m_idcidba.addParameter("content", DbType.String, sContent);
             m_idcidba.addParameter("creator_id", DbType.Int32, CreatorID == -1 ? (int)(long)se["UserRecID"] : CreatorID);
 
-            int iResult = m_idcidba.executeUpdate(szSql);
-            return iResult;
+            return m_idcidba.executeUpdate(szSql);
         }
 
         public int updateMessage(SessionEntity se, int RecID, int IsHandled, int IsRead)
@@ -155,8 +154,7 @@ WHERE rec_id=:rec_id
             m_idcidba.addParameter("is_handled", DbType.Int16, IsHandled);
             m_idcidba.addParameter("is_read", DbType.Int16, IsRead);
 
-            int iResult = m_idcidba.executeUpdate(szSql);
-            return iResult;
+            return m_idcidba.executeUpdate(szSql);
         }
 
         public int deleteMessage(SessionEntity se, int RecID)
@@ -170,8 +168,7 @@ WHERE rec_id=:rec_id
 ");
             m_idcidba.addParameter("rec_id", DbType.Int64, RecID);
 
-            int iResult = m_idcidba.executeUpdate(szSql);
-            return iResult;
+            return m_idcidba.executeUpdate(szSql);
         }
 
         public IDCIDBAccess DBConn

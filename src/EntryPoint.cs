@@ -119,9 +119,9 @@ WHERE 1=1
             }
             szSql += "ORDER BY created_time DESC ";
 
-            DataTable dtFR = m_idcidba.executeQuery(szSql).Tables[0];
-            dtFR.TableName = "MessageList";
-            return dtFR;
+            DataTable dtMessageList = m_idcidba.executeQuery(szSql).Tables[0];
+            dtMessageList.TableName = "MessageList";
+            return dtMessageList;
         }
 
         public int putMessage(SessionEntity se, int ReceiverID, string sSubject, string sContent, int CreatorID)
